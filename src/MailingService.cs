@@ -368,7 +368,7 @@ namespace VallaLio.Business.Mailing.Domain.MailingContext
                         Contact = newContact,
                         ContactId = newContact.Id,
                         Planned = planned,
-                        DeliveryData = contact.DeliveryData != null ? MailingContextAdapter.SerializeAttributes(contact.DeliveryData.Attributes) : null
+                        DeliveryData = contact.DeliveryData != null ? MailingContextAdapter.SetDefinitionFromAttributes(contact.DeliveryData) : null
                     };
                     deliveries.Add(delivery);
                 }
