@@ -443,6 +443,7 @@ namespace VallaLio.Business.Mailing.Domain.MailingContext
             ValidateDelivery(deliveryInfo);
             var delivery = MailingContextAdapter.MapToNewDomainEntity(deliveryInfo);
 
+            MailDeliveryView.Add(delivery);
             return delivery;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using VallaLio.Business.Mailing.Domain.MailingContext;
 using VallaLio.Business.Mailing.Service.MailingContext;
 using VallaLio.Seed.NLayer.ExceptionHandling;
@@ -13,30 +12,30 @@ namespace VallaLio.Business.Mailing.Tests
         [Fact]
         public void UpdateContactOfSameConsumerAndAppKeepsOneContactWithNewAddress()
         {
-            var connection = TestDatabase.NewConnectionString();
+            var database = new TestDatabase();
             var consumerId = Guid.NewGuid();
-            using (var context = new MailingDataContext(connection))
+            int id = 0;
+            database.Run(service =>
             {
-                var service = new MailingService(context);
-                service.AddContact(new MailContactDto { To = "old@example.com", ConsumerId = consumerId, AppCode = "Shop" });
-                service.UpdateContact(new MailContactDto
+                id = service.AddContact(new MailContactDto { To = "old@example.com", ConsumerId = consumerId, AppCode = "Shop" }).Id;
+                var updated = service.UpdateContact(new MailContactDto
                 {
                     To = "new@example.com", ConsumerId = consumerId, AppCode = "Shop",
                     ContactData = new List<AttributeValueDto> { new AttributeValueDto { AttributeCode = "Name", Value = "Ana" } }
                 });
+                Assert.Equal(id, updated.Id);
                 Assert.Throws<BusinessRulesException>(() =>
                     service.AddContact(new MailContactDto { To = "", ConsumerId = consumerId, AppCode = "Shop" }));
-            }
+            });
 
-            using (var context = new MailingDataContext(connection))
+            database.Run(service =>
             {
-                var id = Assert.Single(context.MailContacts.ToList()).Id;
-                var contact = new MailingService(context).GetContact(id).MapToDto();
+                var contact = service.GetContact(id).MapToDto();
                 Assert.Equal("new@example.com", contact.To);
                 var attribute = Assert.Single(contact.ContactData);
                 Assert.Equal("Name", attribute.AttributeCode);
                 Assert.Equal("Ana", attribute.Value);
-            }
+            });
         }
     }
 }

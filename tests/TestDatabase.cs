@@ -1,16 +1,22 @@
 using System;
 using System.IO;
+using VallaLio.Business.Mailing.Domain.MailingContext;
 
 namespace VallaLio.Business.Mailing.Tests
 {
     /// <summary>
-    /// Gives each test its own SQLite file.
+    /// A SQLite file of one test; each Run opens a new MailingDataContext on it, as a later caller would.
     /// </summary>
-    public static class TestDatabase
+    public class TestDatabase
     {
-        public static string NewConnectionString()
+        private readonly string connectionString = $"Data Source={Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db")}";
+
+        public void Run(Action<MailingService> job)
         {
-            return $"Data Source={Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db")}";
+            using (var context = new MailingDataContext(connectionString))
+            {
+                job(new MailingService(context));
+            }
         }
     }
 }
