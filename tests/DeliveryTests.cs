@@ -14,7 +14,7 @@ namespace VallaLio.Business.Mailing.Tests
         public void AddedDeliveryIsFoundAndItsLogsAndChangesAreSaved()
         {
             var database = new TestDatabase();
-            var contact = new MailContactDto { To = "ana@example.com", ConsumerId = Guid.NewGuid(), AppCode = "Shop" };
+            var contact = TestDatabase.NewContact("ana@example.com");
             var planned = DateTimeOffset.Now.AddDays(1);
             int id = 0;
             database.Run(service =>
@@ -24,7 +24,7 @@ namespace VallaLio.Business.Mailing.Tests
                 {
                     ContactId = 1,
                     Contact = contact,
-                    MailCampaign = new MailCampaignDto { CreatedDate = DateTimeOffset.Now, Message = new MailMessageDto { Subject = "Hi", Content = "Body" } }
+                    MailCampaign = new MailCampaignDto { CreatedDate = DateTimeOffset.Now, Message = TestDatabase.NewMessage() }
                 }).Id;
             });
 
