@@ -38,6 +38,7 @@ namespace VallaLio.Business.Mailing.Tests
                 Assert.Equal("Ana", attribute.Value);
             });
         }
+
         [Fact]
         public void ContactListAddedThenUpdatedKeepsOneRowPerConsumerAndApp()
         {
