@@ -227,9 +227,9 @@ namespace VallaLio.Business.Mailing.Domain.MailingContext
 
             int i = 0;
 
-            foreach (var contactINfo in contacts)
+            foreach (var contactInfo in contacts)
             {
-                var contact = AddContact(contactINfo);
+                var contact = AddContact(contactInfo);
                 MailDelivery delivery = new MailDelivery
                 {
                     MailCampaign = mailCampaign,
@@ -237,7 +237,7 @@ namespace VallaLio.Business.Mailing.Domain.MailingContext
                     Contact = contact,
                     ContactId = contact.Id,
                     Planned = mailCampaign.Planned,
-                    DeliveryData = MailingContextAdapter.SetDefinitionFromAttributes(contactINfo.DeliveryData)
+                    DeliveryData = MailingContextAdapter.SetDefinitionFromAttributes(contactInfo.DeliveryData)
                 };
                 MailDeliveryView.Add(delivery);
                 mailCampaign.MailDeliveries.Add(delivery);
